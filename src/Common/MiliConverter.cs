@@ -12,10 +12,10 @@ namespace SoundSynthLab.Common
         public object Convert(object value, Type targetType, object parameter, string language)
         {
             // The cast truncates toward zero, so 0.4569 and 0.4561 both show as 456.
-            if (value.GetType() == typeof(float)) return FloatToInteger((float)value);
-            if (value.GetType() == typeof(decimal)) return DecimalToInteger((decimal)value);
-            if (value.GetType() == typeof(double)) return DoubleToInteger((double)value);
-            if (value.GetType() == typeof(int))
+            if (value?.GetType() == typeof(float)) return FloatToInteger((float)value);
+            if (value?.GetType() == typeof(decimal)) return DecimalToInteger((decimal)value);
+            if (value?.GetType() == typeof(double)) return DoubleToInteger((double)value);
+            if (value?.GetType() == typeof(int))
             {
                 if (targetType == typeof(float)) return IntegerToFloat((int)value);
                 if (targetType == typeof(decimal)) return IntegerToDecimal((int)value);
