@@ -46,13 +46,16 @@ namespace SoundSynthLab.Controls
         }
         public bool IsNotePressed(int octave, int note)
         {
-            if (PressedNotes.ContainsKey(octave)
-                && PressedNotes[octave].ContainsKey(note)
-                && PressedNotes[octave][note] > 0)
+            lock (this)
             {
-                return true;
+                if (PressedNotes.ContainsKey(octave)
+                    && PressedNotes[octave].ContainsKey(note)
+                    && PressedNotes[octave][note] > 0)
+                {
+                    return true;
+                }
+                return false;
             }
-            return false;
         }
         public void PressNote(int octave, int note)
         {
