@@ -15,8 +15,8 @@ namespace SoundSynthLab.Controls
     public sealed partial class AnimatedKeyboard : UserControl
     {
         /// <summary>
-        /// Every constructed keyboard is registered here, so the static press and release calls
-        /// reach all of them.
+        /// Every loaded keyboard is registered here, so the static press and release calls reach
+        /// all of them.
         /// </summary>
         private static List<AnimatedKeyboard> Instances = new List<AnimatedKeyboard>();
         private Dictionary<int,Dictionary<int,int>> PressedNotes;
@@ -27,6 +27,8 @@ namespace SoundSynthLab.Controls
             this.InitializeComponent();
             PressedNotes = new Dictionary<int, Dictionary<int, int>>();
             Instances.Add(this);
+            // An unloaded keyboard leaves the list, so its page can be freed; Loaded adds it back.
+            Unloaded += (sender, e) => Instances.Remove(this);
         }
 
         public static void PressNoteStatic(int octave, int note)
@@ -278,6 +280,8 @@ namespace SoundSynthLab.Controls
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
+            if (!Instances.Contains(this))
+                Instances.Add(this);
             this.UpdateGraphic();
         }
     }
