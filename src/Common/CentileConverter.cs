@@ -41,6 +41,6 @@ namespace SoundSynthLab.Common
 
         private float IntegerToFloat(double value) { return ((float)value / 100); }
         private decimal IntegerToDecimal(double value) { return ((decimal)value / 100); }
-        private double IntegerToDouble(double value) { return ((double)value / 100); }
+        private double IntegerToDouble(double value) { return (value / 100); }
     }
 }

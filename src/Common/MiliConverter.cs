@@ -41,6 +41,6 @@ namespace SoundSynthLab.Common
 
         private float IntegerToFloat(double value) { return ((float)value / 1000); }
         private decimal IntegerToDecimal(double value) { return ((decimal)value / 1000); }
-        private double IntegerToDouble(double value) { return ((double)value / 1000); }
+        private double IntegerToDouble(double value) { return (value / 1000); }
     }
 }
